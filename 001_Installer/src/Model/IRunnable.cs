@@ -1,0 +1,10 @@
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+namespace Installer.Model;
+
+public interface IRunnable
+{
+    event ProgressChangedEventHandler ProgressChanged;
+    Task RunAsync();
+}

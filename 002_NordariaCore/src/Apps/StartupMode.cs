@@ -1,0 +1,11 @@
+namespace Nordaria.Core.Apps
+{
+    public enum StartupMode : int
+    {
+        Unknown = 0,
+        Package = 1,
+        Install = 2,
+        Update = 3,
+        Uninstall = 4,
+    }
+}

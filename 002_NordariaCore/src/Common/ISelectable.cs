@@ -1,0 +1,6 @@
+namespace Nordaria.Core.Common;
+
+public interface ISelectable
+    {
+        public bool IsSelected { get; set; }
+    }

@@ -1,0 +1,7 @@
+namespace Nordaria.Core.Data
+{
+    public interface IChild<T>
+    {
+        T Parent { get; }
+    }
+}

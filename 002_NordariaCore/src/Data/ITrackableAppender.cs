@@ -1,0 +1,8 @@
+using System.Xml;
+
+namespace Nordaria.Core.Data;
+
+public interface ITrackableAppender : IXmlAppender
+{
+    void Initialize(ITrackable parent, XmlNode node);
+}

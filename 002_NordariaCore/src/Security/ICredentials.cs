@@ -1,0 +1,9 @@
+namespace Nordaria.Core.Security;
+
+public interface ICredentials
+{
+    
+    public string? Username { get; }
+    
+    public string? Password { get; }
+}
