@@ -10,7 +10,7 @@ namespace Nordaria.Core.Apps {
     public class AppHelper {
         private static HttpClient m_AppDownloader;
 
-        public static async Task RunAsync(string sourceLocation, bool runAsAdministrator = false, string targetLocation = null, string[] args = null) {
+        public static async Task RunAsync(string sourceLocation, bool runAsAdministrator = false, string targetLocation = null, params string[] args) {
             try {
                 Uri source = new Uri(sourceLocation);
                 string executableFile;

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+using System.Linq.Expressions;
+
+namespace Nordaria.Core.ViewModel;
+
+public class ObservableObject : INotifyPropertyChanged
+{
+    public event PropertyChangedEventHandler? PropertyChanged;
+
+    protected void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+    {
+        OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
+    }
+}
