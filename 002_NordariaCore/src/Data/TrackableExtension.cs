@@ -55,7 +55,11 @@ public static class TrackableExtension
         XmlNode? node = parentNode[listName];
         if (node == null)
         {
-            return new TrackableList<T>(parent, parent.CrtDate);
+            string device = ServiceLocator.Resolve<IHardware>().HardwareId;
+            var empty = new TrackableList<T>(parent, []);
+            empty.SetCreator(device, parent.CrtDate);
+            empty.SetRevision(device, parent.CrtDate, false);
+            return empty;
         }
 
         // Items are parsed only once the list node is known to exist.
@@ -92,7 +96,7 @@ public static class TrackableExtension
         var newNode = node.CreateElement(listName);
         // The item name is written out so that the reader picks the same element name even if it
         // is called without one.
-        newNode.AppendAttributeString("ItemName", name);
+        newNode.AppendAttributeString(name, "ItemName");
         foreach (T item in list)
         {
             newNode.AppendString(converter(item), name);

@@ -8,7 +8,7 @@ namespace Nordaria.Core.Data;
 /// <summary>
 /// Base for items carrying creator and revision data; revisions propagate to the parent.
 /// </summary>
-public class TrackableObject : ITrackableAppender
+public class TrackableObject : ITrackableAppender, ITrackable
 {
     public ITrackable? Parent { get; protected set; }
 
