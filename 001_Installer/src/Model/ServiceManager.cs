@@ -26,7 +26,7 @@ public class ServiceManager
     public static ServiceManager Create(string name, string binPath, string? description = null)
     {
         Find(name)?.Uninstall();
-        RunServiceControlManager("create", Enquote(name), $"binPath={Enquote(binPath)}", "start=auto");
+        RunServiceControlManager("create", Enquote(name), $"binPath= {Enquote(binPath)}", "start= auto");
         if (!string.IsNullOrEmpty(description))
             RunServiceControlManager("description", Enquote(name), Enquote(description));
         return new ServiceManager(new ServiceController(name));

@@ -47,9 +47,6 @@ public static class XmlExtension
     public static IEnumerable<XmlNode> SelectXpath(this XmlNode node, string xPath) =>
         LegacyXml.SelectXpath(node, xPath);
 
-    /// <summary>
-    /// Dates are written in the round-trip format, so they read back equal to the tick.
-    /// </summary>
     public static DateTimeOffset ReadAttributeDateTimeOffset(this XmlNode node, string name,
         DateTimeOffset defaultValue = default) =>
         node.ReadAttributeString(name, null)?.ConvertToDateTimeOffset(defaultValue) ?? defaultValue;
@@ -60,6 +57,9 @@ public static class XmlExtension
         return node;
     }
 
+    /// <summary>
+    /// Dates are written in the round-trip format, so they read back equal to the tick.
+    /// </summary>
     public static XmlNode AppendAttributeDateTimeOffset(this XmlNode node, DateTimeOffset value, string name) =>
         node.AppendAttributeString(value.ToString("o"), name);
 
