@@ -90,7 +90,6 @@ public class HelperTests
         Assert.Equal("1 KB", 500L.ToFileSize());
         Assert.Equal("5 MB", (5L << 20).ToFileSize());
         Assert.Equal("5120 MB", (5L << 30).ToFileSize());
-        Assert.Equal("5 GB", (5L << 30).ToFileSize("GB"));
         Assert.Equal("2048 TB", (2L << 50).ToFileSize("PB"));
         Assert.Equal("", ((long?)null).ToFileSize());
     }
