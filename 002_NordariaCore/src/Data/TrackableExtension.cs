@@ -16,18 +16,9 @@ public static class TrackableExtension
         string? itemName = null)
         where T : ITrackableAppender, new()
     {
-        XmlNode? node = parentNode?[listName];
-        if (node == null)
-        {
-            return [];
-        }
-
-        // An ItemName attribute on the list node overrides the caller's item name, so a list reads
-        // back with whatever element name it was written with.
-        string name = node.ReadAttributeString("ItemName", itemName ?? "Item");
         // Elements that are null elements become default entries rather than being dropped, so the
         // result keeps one entry per matching child.
-        return node.SelectXpath(name).Select(n => ReadTrackableItem<T>(n, parent)).ToList();
+        return parentNode.ReadList(n => ReadTrackableItem<T>(n, parent), listName, itemName);
     }
 
     public static TrackableList<T> ReadTrackableList<T>(this XmlNode parentNode, ITrackable parent, string listName,

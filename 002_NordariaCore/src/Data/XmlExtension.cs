@@ -76,6 +76,8 @@ public static class XmlExtension
             return [];
         }
 
+        // An ItemName attribute on the list node overrides the caller's item name, so a list reads
+        // back with whatever element name it was written with.
         string name = node.ReadAttributeString("ItemName", itemName ?? "Item");
         return node.SelectXpath(name).Select(factory).ToList();
     }
