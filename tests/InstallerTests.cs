@@ -32,6 +32,8 @@ public class InstallerTests
         File.WriteAllText(script, "#!/bin/sh\ntouch \"$(dirname \"$0\")/started.txt\"\n");
         File.SetUnixFileMode(script, (UnixFileMode)0b111_101_101);
         File.WriteAllText(Path.Combine(dir["pkg"], "readme.txt"), "hello");
+        Directory.CreateDirectory(Path.Combine(dir["pkg"], "lib", "empty"));
+        File.WriteAllText(Path.Combine(dir["pkg"], "lib", "readme.txt"), "nested");
         ZipFile.CreateFromDirectory(dir["pkg"], dir["app.zip"]);
         return dir["app.zip"];
     }
@@ -101,6 +103,8 @@ public class InstallerTests
 
         string appDir = Path.Combine(dir["install"], "app0");
         Assert.Equal("hello", File.ReadAllText(Path.Combine(appDir, "readme.txt")));
+        Assert.Equal("nested", File.ReadAllText(Path.Combine(appDir, "lib", "readme.txt")));
+        Assert.True(Directory.Exists(Path.Combine(appDir, "lib", "empty")));
         await Wait.ForFileAsync(Path.Combine(appDir, "started.txt"));
         Assert.Equal(100, progress.Last().ProgressPercentage);
         Assert.Equal(overHttp, progress.Any(p => (string)p.UserState! == "Download"));

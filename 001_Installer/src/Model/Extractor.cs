@@ -81,9 +81,15 @@ public class Extractor : IRunnable
                 zipFile = await DownloadAsync(uri);
             var extractDir = Path.Combine(m_AppInfo.InstallDir, component.Path);
             var exeFile = Path.Combine(extractDir, component.Exe);
-            await ExtractAsync(zipFile, extractDir);
-            if(!uri.IsFile)
-                File.Delete(zipFile);
+            try
+            {
+                await ExtractAsync(zipFile, extractDir);
+            }
+            finally
+            {
+                if(!uri.IsFile)
+                    File.Delete(zipFile);
+            }
             if (component.IsService)
                 ServiceManager.Create(component.Name, exeFile, component.Description)
                     ?.Start();
@@ -119,9 +125,15 @@ public class Extractor : IRunnable
             var zipFile = uri.IsFile ? uri.LocalPath : await DownloadAsync(uri);
             var extractDir = Path.Combine(m_AppInfo.InstallDir, component.Path);
             var exeFile = Path.Combine(extractDir, component.Exe);
-            await ExtractAsync(zipFile, extractDir);
-            if (!uri.IsFile)
-                File.Delete(zipFile);
+            try
+            {
+                await ExtractAsync(zipFile, extractDir);
+            }
+            finally
+            {
+                if (!uri.IsFile)
+                    File.Delete(zipFile);
+            }
             if (component.IsService)
                 ServiceManager.Create(component.Name, exeFile, component.Description)
                     ?.Start();
@@ -216,7 +228,13 @@ public class Extractor : IRunnable
 
     private void UnzipFile(System.IO.Compression.ZipArchiveEntry entry, string extractLocation)
     {
-        entry.ExtractToFile(Path.Combine(extractLocation, entry.Name), true);
+        var root = Path.GetFullPath(extractLocation + Path.DirectorySeparatorChar);
+        var target = Path.GetFullPath(Path.Combine(root, entry.FullName));
+        if (!target.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+            throw new IOException($"{entry.FullName} liegt ausserhalb von {extractLocation}");
+        Directory.CreateDirectory(Path.GetDirectoryName(target));
+        if (entry.Name.Length > 0)
+            entry.ExtractToFile(target, true);
     }
 
     private void CreateShortcut(string shortcutPath, string shortcutName, string targetFileLocation, string[] args = null)
