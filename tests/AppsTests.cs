@@ -74,6 +74,7 @@ public class AppsTests
         await Wait.ForFileAsync(record);
         Assert.Equal($"3|{updateFile}|", File.ReadAllText(record));
         File.Delete(Path.Combine(Path.GetTempPath(), setup.Installer));
+        Assert.False(await UpdateChecker.UpdateAsync(dir["install dir"], setup with { Installer = "missing.sh" }));
         Assert.Equal("\"a b\" c", AppHelper.EncodeCommandLineArgs(["a b", "", null, "c"]));
     }
 

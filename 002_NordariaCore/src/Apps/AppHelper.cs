@@ -10,7 +10,7 @@ namespace Nordaria.Core.Apps {
     public class AppHelper {
         private static HttpClient m_AppDownloader;
 
-        public static async Task RunAsync(string sourceLocation, bool runAsAdministrator = false, string targetLocation = null, params string[] args) {
+        public static async Task<bool> RunAsync(string sourceLocation, bool runAsAdministrator = false, string targetLocation = null, params string[] args) {
             try {
                 Uri source = new Uri(sourceLocation);
                 string executableFile;
@@ -56,7 +56,9 @@ namespace Nordaria.Core.Apps {
                 }
 
                 Process.Start(startInfo);
+                return true;
             } catch {
+                return false;
             }
         }
 

@@ -46,9 +46,8 @@ namespace Nordaria.Core.Apps;
                 serviceInfo.InstallDir = installDir;
                 serviceInfo.SerializeXml().CreateOrOverwrite(updateInfo);
 
-                await AppHelper.RunAsync(setup.InstallerPath(), updateAsAdministrator, Path.GetTempPath(),
+                return await AppHelper.RunAsync(setup.InstallerPath(), updateAsAdministrator, Path.GetTempPath(),
                     ((int)StartupMode.Update).ToString(), updateInfo);
-                return true;
             }
             catch
             {
