@@ -1,6 +1,6 @@
 namespace Nordaria.Core.Apps;
 
-    public static class ISeetupExtensions
+    public static class ISetupExtensions
     {
         public static string SetupInfoPath(this ISetup setup)
         {
