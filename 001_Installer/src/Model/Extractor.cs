@@ -216,7 +216,7 @@ public class Extractor : IRunnable
     {
         if (!Directory.Exists(extractLocation))
             Directory.CreateDirectory(extractLocation);
-        using var zip = System.IO.Compression.ZipFile.OpenRead(archivLocation);
+        using var zip = ZipFile.OpenRead(archivLocation);
         var count = 0;
         int total = zip.Entries.Count;
         foreach (var item in zip.Entries)
@@ -226,7 +226,7 @@ public class Extractor : IRunnable
         }
     }
 
-    private void UnzipFile(System.IO.Compression.ZipArchiveEntry entry, string extractLocation)
+    private void UnzipFile(ZipArchiveEntry entry, string extractLocation)
     {
         var root = Path.GetFullPath(extractLocation + Path.DirectorySeparatorChar);
         var target = Path.GetFullPath(Path.Combine(root, entry.FullName));

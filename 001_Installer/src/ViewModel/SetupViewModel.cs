@@ -56,7 +56,7 @@ public class SetupViewModel : ObservableObject
     {
         using var client = new HttpClient();
         var doc = new XmlDocument();
-        doc.LoadXml(await client.GetStringAsync((ServiceLocator.Resolve<ISetup>(true).SetupInfoPath())));
+        doc.LoadXml(await client.GetStringAsync(ServiceLocator.Resolve<ISetup>(true).SetupInfoPath()));
         m_AppInfo = doc.DeserializeXml<AppInfo>();
         Title = $"{m_AppInfo.Name} installieren";
         OnPropertyChanged(() => Title);

@@ -36,7 +36,7 @@ namespace Nordaria.Core.Apps {
             IsService = node.ReadBool(nameof(IsService));
         }
 
-        public System.Xml.XmlNode AppendTo(System.Xml.XmlNode parent, string name) {
+        public XmlNode AppendTo(XmlNode parent, string name) {
             return parent.CreateElement(name)
                 .AppendString(Id, nameof(Id))
                 .AppendString(Name, nameof(Name))

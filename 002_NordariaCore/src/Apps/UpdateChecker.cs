@@ -60,8 +60,6 @@ namespace Nordaria.Core.Apps;
             Uri uri = new Uri(path);
             if (uri.IsFile)
                 return new XmlDocument().LoadFromFile(uri.LocalPath).DeserializeXml<AppInfo>();
-            var xmlDoc = new XmlDocument();
-            byte[] bytes = await m_Http.GetByteArrayAsync(uri);
-            return xmlDoc.LoadFromBytes(bytes).DeserializeXml<AppInfo>();
+            return new XmlDocument().LoadFromBytes(await m_Http.GetByteArrayAsync(uri)).DeserializeXml<AppInfo>();
         }
     }

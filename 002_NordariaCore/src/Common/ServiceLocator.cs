@@ -107,7 +107,7 @@ namespace Nordaria.Core.Common {
 
             if (m_LocatorItems.ContainsKey(type)) {
                 ServiceLocatorItem<T> item = (ServiceLocatorItem<T>)m_LocatorItems[type];
-                return (item.Resolve());
+                return item.Resolve();
             }
 
             throw new Exception("ServiceLocator cannot resolve type " + type.ToString());

@@ -57,7 +57,7 @@ public class TrackableList<T> : List<T>, ITrackable
     {
         if (propagateUpstream)
         {
-            (Parent as ITrackable)?.SetRevision(user, date);
+            Parent?.SetRevision(user, date);
         }
 
         RevUser = user;

@@ -22,8 +22,7 @@ public static class DateTimeExtension
 		DateTime date1 = FirstDayOfYear(date);
 		DateTime thursday = NextDayOfWeek(date1, DayOfWeek.Thursday);
 		// Steps back from the first Thursday to its Monday, which may fall in the previous year.
-		DateTime week1 = thursday.AddDays(-3);
-		return week1;
+		return thursday.AddDays(-3);
 	}
 
 	public static DateTime PreviousDayOfWeek(this DateTime date, DayOfWeek dayOfWeek)
