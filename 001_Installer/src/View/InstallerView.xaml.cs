@@ -18,7 +18,7 @@ namespace Installer.View
         public InstallerView()
         {
             InitializeComponent();
-            Loaded += MainWindow_Loaded;
+            Loaded += InstallerView_Loaded;
         }
 
         public InstallerView(IRunnable runnable)
@@ -33,7 +33,7 @@ namespace Installer.View
                 });
         }
 
-        private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private async void InstallerView_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {

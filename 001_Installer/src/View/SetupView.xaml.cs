@@ -35,8 +35,8 @@ public partial class SetupView : Window
 
     private void ButtonInstall_Click(object sender, RoutedEventArgs e)
     {
-        IRunnable ex = new Extractor(ViewModel.PrepareInstallation());
-        new InstallerView(ex).ShowDialog();
+        IRunnable extractor = new Extractor(ViewModel.PrepareInstallation());
+        new InstallerView(extractor).ShowDialog();
         Close();
     }
 

@@ -9,18 +9,18 @@ public static class DateTimeExtension
 	public static (int Week, int Year) WeekOfYear(this DateTime date)
 	{
 		DateTime monday = PreviousDayOfWeek(date, DayOfWeek.Monday);
-		DateTime week = monday.AddDays(3);
+		DateTime thursday = monday.AddDays(3);
 
-		DateTime firstWeek = FirstWeekOfYear(week);
+		DateTime firstWeek = FirstWeekOfYear(thursday);
 
 		// Whole weeks from the first week's Monday, counted from 1.
-		return (1 + (int)((monday - firstWeek).TotalDays / 7), week.Year);
+		return (1 + (int)((monday - firstWeek).TotalDays / 7), thursday.Year);
 	}
 
 	public static DateTime FirstWeekOfYear(this DateTime date)
 	{
-		DateTime date1 = FirstDayOfYear(date);
-		DateTime thursday = NextDayOfWeek(date1, DayOfWeek.Thursday);
+		DateTime firstDay = FirstDayOfYear(date);
+		DateTime thursday = NextDayOfWeek(firstDay, DayOfWeek.Thursday);
 		// Steps back from the first Thursday to its Monday, which may fall in the previous year.
 		return thursday.AddDays(-3);
 	}
